@@ -3,7 +3,6 @@ namespace GALREVAN.Identity.Authentication.Google.Options;
 
 public interface IUiUserAuthenticationProvider
 {
-    string ProviderName { get; }
     string Title { get; }
     string ImageUrl { get; }
     string HandleUrl { get; }

@@ -16,7 +16,7 @@ public class CookieSignInManager(IHttpContextAccessor httpContextAccessor) : ISi
 {
     public Task SignInWithClaimsAsync(AspNetUser user, AuthenticationProperties properties, IEnumerable<Claim> additionalClaims)
     {
-        var claims = additionalClaims.Concat(new Claim[] { new(ClaimTypes.NameIdentifier, user.Id), new(ClaimTypes.Name, user.UserName), new(ClaimTypes.Email, user.Email) });
+        var claims = additionalClaims.Concat(new Claim[] { new(ClaimTypes.NameIdentifier, user.Id), new(ClaimTypes.Name, user.UserName) });
         var identity = new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme);
         return httpContextAccessor.HttpContext.SignInAsync(new ClaimsPrincipal(identity), properties);
     }
