@@ -22,9 +22,9 @@ public class FacebookAuthenticationTests(PortalFactory factory) : IClassFixture<
     private static async Task<string> Read(Task<HttpResponseMessage> response) =>
         WebUtility.HtmlDecode(await (await response).Content.ReadAsStringAsync());
 
-    private async Task<HttpResponseMessage> SignInWithFacebook(string email)
+    private async Task<HttpResponseMessage> SignInWithFacebook(string email, string returnUrl = "/welcome")
     {
-        var dialog = await _client.GetAsync("/facebook-auth/login?returnUrl=/welcome");
+        var dialog = await _client.GetAsync($"/facebook-auth/login?returnUrl={returnUrl}");
         return await _client.PostAsync(dialog.RequestMessage.RequestUri, new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = email, ["name"] = "Nguyễn An" }));
     }
 
@@ -75,6 +75,7 @@ public class FacebookAuthenticationTests(PortalFactory factory) : IClassFixture<
         var form = await RegisterForm();
         Assert.Contains("<h1>Đăng ký thành công!</h1>", await Register(form));
         Assert.Matches("<h1>Đăng nhập thành công!</h1>.*<a href=\"/welcome\\?login=true\">", await Read(SignInWithFacebook(form["Email"])));
+        Assert.Contains("<a href=\"/?login=true\">", await Read(SignInWithFacebook(form["Email"], "//example.org")));
         Assert.Contains(form["UserName"], await Read(_client.GetAsync("/")));
         var other = await RegisterForm();
         other["UserName"] = form["UserName"];

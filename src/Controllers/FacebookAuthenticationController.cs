@@ -45,7 +45,7 @@ public class FacebookAuthenticationController : BaseMvcController
     [Route("login")]
     public IActionResult LoginWithFacebook(string returnUrl = "/")
     {
-        var properties = new AuthenticationProperties { RedirectUri = "/facebook-auth/callback" ,Items = { { "returnUrl", returnUrl } }, };
+        var properties = new AuthenticationProperties { RedirectUri = "/facebook-auth/callback" ,Items = { { "returnUrl", Url.IsLocalUrl(returnUrl) ? returnUrl : "/" } }, };
 
         return Challenge(properties,FacebookDefaults.AuthenticationScheme);
     }
