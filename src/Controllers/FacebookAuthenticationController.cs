@@ -101,7 +101,7 @@ public class FacebookAuthenticationController : BaseMvcController
         {
             if (!url.EndsWith("?"))
             {
-                url += "?";
+                url += url.Contains('?') ? "&" : "?";
             }
 
             url += "login=true";
