@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Http;
 using System.Web;
 using GALREVAN.PortalMng.Business.Models;
 using Microsoft.AspNetCore.Authentication;
@@ -29,7 +30,7 @@ public class FacebookUserRegisterViewComponent:BaseModuleComponent
         var portalSetting = await GetPortalSetting() as WebPortalSetting;
         var model = AutoMapperUtils.AutoMap<ModuleViewModel, UserRegisterViewModel>(viewModel);
         model.ErrorMessage = errorMessage;
-        model.ReturnUrl = $"{portalSetting.FacebookRegisterUrl}{Request.QueryString}";
+        model.ReturnUrl = $"{portalSetting.FacebookRegisterUrl}{QueryString.Create(Request.Query.Where(x => x.Key != "error"))}";
         model.UserProfile2 = new();
         model.UserProfile = new();
         model.UserDetail = new() {Gender = 1};
