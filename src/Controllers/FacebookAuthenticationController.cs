@@ -123,6 +123,7 @@ public class FacebookAuthenticationController : BaseMvcController
     {
         var appId = this.GetApplicationId();
         var portalSetting = await _portalSettingService.GetPortalSetting(appId) as WebPortalSetting;
+        viewModel.ReturnUrl ??= portalSetting.FacebookRegisterUrl + "?";
         try
         {
             var errorMsg = "";
